@@ -1,0 +1,100 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using RenteZo;
+using LicenseActivationWpf;
+
+namespace GalreVio
+{
+    /// <summary>
+    /// Interaction logic for MainWindow.xaml
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        public MainWindow(RenteZo.ViewModel viewModel)
+        {
+            InitializeComponent();
+            this.DataContext = viewModel;
+            (this.DataContext as RenteZo.ViewModel).ShowMessagBox += new RenteZo.ViewModel.MessageBoxShowEventHandler(ShowMessageBoxFromViewModel);
+            (this.DataContext as RenteZo.ViewModel).LoadDbPasswordToView +=
+                new RenteZo.ViewModel.LoadDbPasswordToViewHandler(MainWindow_LoadCentralDbPasswordToView);
+            if (!viewModel.EditMode)
+            {
+                this.Width = 700;
+            }
+        }
+
+        private void MainWindow_LoadCentralDbPasswordToView(LoadDbPasswordToViewEventArgs e)
+        {
+            if (e.ForCentralDatabase)
+            {
+                if (e.Password != null)
+                {
+                    this.tbSqlPassword.Password = ReadSecurePassword(e.Password);
+                }
+            }
+            else
+            {
+                if (e.Password != null)
+                {
+                    this.TbDestSqlPassword.Password = ReadSecurePassword(e.Password);
+                }
+            }
+        }
+
+        private static string ReadSecurePassword(System.Security.SecureString password)
+        {
+            IntPtr passwordPtr = Marshal.SecureStringToGlobalAllocUnicode(password);
+            try
+            {
+                return Marshal.PtrToStringUni(passwordPtr);
+            }
+            finally
+            {
+                Marshal.ZeroFreeGlobalAllocUnicode(passwordPtr);
+            }
+        }
+
+        public MessageBoxResult ShowMessageBoxFromViewModel(MessageBoxShowEventArgs e)
+        {
+            return MsgBox.Show(this, "SysazoAuditor Data Discovery and Classification", e.MessageText, e.MessageBoxButtons);
+        }
+
+        private void MainWindow_OnMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            if (e.ChangedButton == System.Windows.Input.MouseButton.Left)
+            {
+                this.DragMove();
+            }
+        }
+
+        private void CmBoxDestDatabases_OnDropDownOpened(object sender, EventArgs e)
+        {
+            var tablesList = (DataContext as ViewModel).GetTableNames(TbDestSqlPassword, false);
+            this.CmBoxDestDatabases.Items.Clear();
+            if (tablesList != null)
+            {
+                foreach (string tableName in tablesList)
+                {
+                    this.CmBoxDestDatabases.Items.Add(tableName);
+                }
+            }
+        }
+
+        private void CmBoxDatabases_OnDropDownOpened(object sender, EventArgs e)
+        {
+            var tablesList = (DataContext as ViewModel).GetTableNames(tbSqlPassword, true);
+            this.cmBoxDatabases.Items.Clear();
+            if (tablesList != null)
+            {
+                foreach (string tableName in tablesList)
+                {
+                    this.cmBoxDatabases.Items.Add(tableName);
+                }
+            }
+        }
+
+    }
+}
