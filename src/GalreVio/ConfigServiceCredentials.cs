@@ -22,7 +22,16 @@ namespace GalreVio
             (this.DataContext as ServiceCredentialViewModel).LoadDbPasswordToView +=
                 new ServiceCredentialViewModel.LoadDbPasswordToViewEventHandler(LoadPasswordFromViewModel);
 
+            (this.DataContext as ServiceCredentialViewModel).ShowWaitDialog +=
+                new ServiceCredentialViewModel.ShowWaitDialogEventHandler(ShowWaitDialogFromViewModel);
+
             m_WaitDlg = new WaitDlg();
+        }
+
+        private void ShowWaitDialogFromViewModel()
+        {
+            m_WaitDlg.Owner = this;
+            m_WaitDlg.ShowDialog();
         }
 
         private void LoadPasswordFromViewModel(LoadDbPasswordToViewEventArgs e)
@@ -48,6 +57,8 @@ namespace GalreVio
                 MessageBoxResult msgBoxResult = MessageBoxResult.None;
                 this.Dispatcher.Invoke((Action)(() =>
                 {
+                    m_WaitDlg.Close(true);
+                    m_WaitDlg = new WaitDlg();
                     msgBoxResult = MsgBox.Show(this, "SysazoAuditor Data Discovery and Classification", e.MessageText, e.MessageBoxButtons);
                     if (e.MessageText == "Service credentials set successfully")
                     {

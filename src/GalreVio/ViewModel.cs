@@ -74,6 +74,7 @@ namespace RenteZo
 
             BottomWizardPanelVisible = !_editMode;
             BottomEditPanelVisible = _editMode;
+            LeftNavigationVisible = _editMode;
             NextButtonText = "Next >";
 
             if (!_editMode)
@@ -578,6 +579,14 @@ namespace RenteZo
                                 DesitinationSelected = true;
                             }
                         }
+                    }
+                    else
+                    {
+                        TvDestinationSqlCredentialsClickExecuted();
+                        FileServerChecked = false;
+                        CentralNodeSelected = false;
+                        DesitinationSelected = true;
+                        return;//validation failed
                     }
                 }
                 else

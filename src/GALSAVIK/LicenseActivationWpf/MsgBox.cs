@@ -101,7 +101,15 @@ namespace LicenseActivationWpf
 
         private static void SetImageOfMessageBox(MessageBoxImage image)
         {
-
+            if (image == MessageBoxImage.None)
+            {
+                _messageBox.img.Visibility = Visibility.Collapsed;
+            }
+            else
+            {
+                // Warning.png, Question.png, Information.png or Error.png
+                _messageBox.SetImage(image + ".png");
+            }
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)
