@@ -46,6 +46,8 @@ namespace GalreVio
             catch (Exception ex)
             {
                 string exmsg = ex.Message;
+                MessageBox.Show(exmsg, "SysazoAuditor");
+                Shutdown();
             }
         }
 

@@ -753,20 +753,21 @@ namespace RenteZo
                         try
                         {
                             cnn.Open();
-                            if (_centralDbNameList != null)
+                            ref ObservableCollection<string> serverDbNameList = ref (forCentralSqlServer ? ref _centralDbNameList : ref _destinationDbNameList);
+                            if (serverDbNameList != null)
                             {
-                                _centralDbNameList.Clear();
+                                serverDbNameList.Clear();
                             }
                             else
                             {
-                                _centralDbNameList = new ObservableCollection<string>();
+                                serverDbNameList = new ObservableCollection<string>();
                             }
                             List<string> dbNameList = new List<string>();
                             using (System.Data.IDataReader reader = dbTestCmd.ExecuteReader())
                             {
                                 while (reader.Read())
                                 {
-                                    CentralDbNameList.Add(reader[0].ToString());
+                                    serverDbNameList.Add(reader[0].ToString());
                                     dbNameList.Add(reader[0].ToString());
                                 }
                             }
