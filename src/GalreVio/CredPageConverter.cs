@@ -5,7 +5,7 @@ namespace RenteZo
 {
     public class CredPageConverter : IMultiValueConverter
     {
-        public object Convert(object[] values, Type targetType, object paramter, System.Globalization.CultureInfo culture)
+        public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             return new Tuple<object, object>(values[0], values[1]);
         }

@@ -3,7 +3,7 @@ using System.Windows.Data;
 
 namespace RenteZo
 {
-    public class YourConverter : IMultiValueConverter
+    public class PasswordsAndWindowConverter : IMultiValueConverter
     {
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
