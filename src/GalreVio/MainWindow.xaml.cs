@@ -19,14 +19,14 @@ namespace GalreVio
             this.DataContext = viewModel;
             (this.DataContext as RenteZo.ViewModel).ShowMessagBox += new RenteZo.ViewModel.MessageBoxShowEventHandler(ShowMessageBoxFromViewModel);
             (this.DataContext as RenteZo.ViewModel).LoadDbPasswordToView +=
-                new RenteZo.ViewModel.LoadDbPasswordToViewHandler(MainWindow_LoadCentralDbPasswordToView);
+                new RenteZo.ViewModel.LoadDbPasswordToViewHandler(MainWindow_LoadDbPasswordToView);
             if (!viewModel.EditMode)
             {
                 this.Width = 700;
             }
         }
 
-        private void MainWindow_LoadCentralDbPasswordToView(LoadDbPasswordToViewEventArgs e)
+        private void MainWindow_LoadDbPasswordToView(LoadDbPasswordToViewEventArgs e)
         {
             if (e.ForCentralDatabase)
             {
@@ -72,26 +72,26 @@ namespace GalreVio
 
         private void CmBoxDestDatabases_OnDropDownOpened(object sender, EventArgs e)
         {
-            var tablesList = (DataContext as ViewModel).GetTableNames(TbDestSqlPassword, false);
+            var databaseNames = (DataContext as ViewModel).GetDatabaseNames(TbDestSqlPassword, false);
             this.CmBoxDestDatabases.Items.Clear();
-            if (tablesList != null)
+            if (databaseNames != null)
             {
-                foreach (string tableName in tablesList)
+                foreach (string databaseName in databaseNames)
                 {
-                    this.CmBoxDestDatabases.Items.Add(tableName);
+                    this.CmBoxDestDatabases.Items.Add(databaseName);
                 }
             }
         }
 
         private void CmBoxDatabases_OnDropDownOpened(object sender, EventArgs e)
         {
-            var tablesList = (DataContext as ViewModel).GetTableNames(tbSqlPassword, true);
+            var databaseNames = (DataContext as ViewModel).GetDatabaseNames(tbSqlPassword, true);
             this.cmBoxDatabases.Items.Clear();
-            if (tablesList != null)
+            if (databaseNames != null)
             {
-                foreach (string tableName in tablesList)
+                foreach (string databaseName in databaseNames)
                 {
-                    this.cmBoxDatabases.Items.Add(tableName);
+                    this.cmBoxDatabases.Items.Add(databaseName);
                 }
             }
         }

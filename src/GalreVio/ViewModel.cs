@@ -741,7 +741,7 @@ namespace RenteZo
             return false;
         }
 
-        public List<string> GetTableNames(PasswordBox passwordBox, bool forCentralSqlServer)
+        public List<string> GetDatabaseNames(PasswordBox passwordBox, bool forCentralSqlServer)
         {
             if (ValidateSqlConnection(passwordBox.Password, forCentralSqlServer, true))
             {
