@@ -45,15 +45,14 @@ namespace GalreVio
             }
             catch (Exception ex)
             {
-                string exmsg = ex.Message;
-                MessageBox.Show(exmsg, "SysazoAuditor");
+                MessageBox.Show(ex.Message, "SysazoAuditor");
                 Shutdown();
             }
         }
 
         private void InitializeMainWindow()
         {
-            var appVM = new RenteZo.ViewModel();
+            var appVM = new ViewModel();
             MainWindow = new MainWindow(appVM);
             appVM.LoadDbPasswordToViewMethod();
             MainWindow.Show();

@@ -16,13 +16,13 @@ namespace GalreVio
         {
             this.InitializeComponent();
             this.DataContext = viewModel;
-            (this.DataContext as ServiceCredentialViewModel).ShowMessageBox +=
+            viewModel.ShowMessageBox +=
                 new ServiceCredentialViewModel.ShowMessageBoxEventHandler(ShowMessageBoxFromViewModel);
 
-            (this.DataContext as ServiceCredentialViewModel).LoadDbPasswordToView +=
+            viewModel.LoadDbPasswordToView +=
                 new ServiceCredentialViewModel.LoadDbPasswordToViewEventHandler(LoadPasswordFromViewModel);
 
-            (this.DataContext as ServiceCredentialViewModel).ShowWaitDialog +=
+            viewModel.ShowWaitDialog +=
                 new ServiceCredentialViewModel.ShowWaitDialogEventHandler(ShowWaitDialogFromViewModel);
 
             m_WaitDlg = new WaitDlg();
@@ -55,7 +55,7 @@ namespace GalreVio
             if (e.RequireDispatchInvoke)
             {
                 MessageBoxResult msgBoxResult = MessageBoxResult.None;
-                this.Dispatcher.Invoke((Action)(() =>
+                this.Dispatcher.Invoke(() =>
                 {
                     m_WaitDlg.Close(true);
                     m_WaitDlg = new WaitDlg();
@@ -64,7 +64,7 @@ namespace GalreVio
                     {
                         this.Hide();
                     }
-                }));
+                });
                 return msgBoxResult;
             }
             return MsgBox.Show(this, "SysazoAuditor Data Discovery and Classification", e.MessageText, e.MessageBoxButtons);
@@ -72,9 +72,9 @@ namespace GalreVio
 
         private WaitDlg m_WaitDlg { get; set; }
 
-        private void Window_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void Window_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (e.ChangedButton == System.Windows.Input.MouseButton.Left)
+            if (e.ChangedButton == MouseButton.Left)
             {
                 this.DragMove();
             }

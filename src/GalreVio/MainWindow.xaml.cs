@@ -13,13 +13,13 @@ namespace GalreVio
     /// </summary>
     public partial class MainWindow : Window
     {
-        public MainWindow(RenteZo.ViewModel viewModel)
+        public MainWindow(ViewModel viewModel)
         {
             InitializeComponent();
             this.DataContext = viewModel;
-            (this.DataContext as RenteZo.ViewModel).ShowMessagBox += new RenteZo.ViewModel.MessageBoxShowEventHandler(ShowMessageBoxFromViewModel);
-            (this.DataContext as RenteZo.ViewModel).LoadDbPasswordToView +=
-                new RenteZo.ViewModel.LoadDbPasswordToViewHandler(MainWindow_LoadDbPasswordToView);
+            viewModel.ShowMessagBox += new ViewModel.MessageBoxShowEventHandler(ShowMessageBoxFromViewModel);
+            viewModel.LoadDbPasswordToView +=
+                new ViewModel.LoadDbPasswordToViewHandler(MainWindow_LoadDbPasswordToView);
             if (!viewModel.EditMode)
             {
                 this.Width = 700;
@@ -62,9 +62,9 @@ namespace GalreVio
             return MsgBox.Show(this, "SysazoAuditor Data Discovery and Classification", e.MessageText, e.MessageBoxButtons);
         }
 
-        private void MainWindow_OnMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void MainWindow_OnMouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (e.ChangedButton == System.Windows.Input.MouseButton.Left)
+            if (e.ChangedButton == MouseButton.Left)
             {
                 this.DragMove();
             }

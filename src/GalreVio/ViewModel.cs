@@ -31,7 +31,7 @@ namespace RenteZo
 
         public ViewModel()
         {
-            _editMode = System.IO.File.Exists("configuration.dat");
+            _editMode = File.Exists("configuration.dat");
 
             _configuration = new Configuration();
             if (_editMode && !_configuration.LoadConfiguration())
@@ -440,12 +440,11 @@ namespace RenteZo
 
         #endregion:: validation end ::
 
-        // Sql Input method
-        #region:: stuff ::
+        #region:: message box event ::
 
         public event MessageBoxShowEventHandler ShowMessagBox;
 
-        #endregion:: stuff end ::
+        #endregion:: message box event end ::
 
         #region:: browse central sql server name ::
         public ICommand BrowseCentralSqlServer { get; private set; }
@@ -731,7 +730,7 @@ namespace RenteZo
             string errorMessage = ValidateCentralizedSqlInfo(pass);
             if (errorMessage == null)
             {
-                return ValidateSqlConnection((passwordBox as PasswordBox).Password, true, suppressSuccessMessage);
+                return ValidateSqlConnection(pass, true, suppressSuccessMessage);
             }
             ShowMessagBox(new MessageBoxShowEventArgs()
             {
@@ -829,7 +828,7 @@ namespace RenteZo
                     {
                         cnn.Open();
                         cnn.Close();
-                        if ((!suppressSuccessMessage))
+                        if (!suppressSuccessMessage)
                         {
                             ShowMessagBox(new MessageBoxShowEventArgs()
                             {
@@ -844,7 +843,7 @@ namespace RenteZo
                         ShowMessagBox(new MessageBoxShowEventArgs()
                         {
                             MessageBoxButtons = MessageBoxButton.OK,
-                            MessageText = "Connection Failed." + System.Environment.NewLine + "Error : " + exp.Message
+                            MessageText = "Connection Failed." + Environment.NewLine + "Error : " + exp.Message
                         });
                         return false;
                     }

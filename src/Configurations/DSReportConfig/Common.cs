@@ -90,9 +90,6 @@ namespace DSReportConfig
                 _outputString.Append(_char);
             }
 
-            byte[] _bytData = Encoding.Unicode.GetBytes(_outputString.ToString());
-            byte[] _ldapPwd;
-            _ldapPwd = Encoding.Convert(Encoding.Default, Encoding.Unicode, _bytData);
             return _outputString.ToString();
 
         }
